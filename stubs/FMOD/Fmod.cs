@@ -42,7 +42,7 @@ namespace FMOD.Studio
     }
 
     /// <summary>
-    /// A handle; a default one is not valid and ignores every call.
+    /// A handle to an event's description; a default one is not valid.
     /// </summary>
     public struct EventDescription
     {
@@ -55,21 +55,9 @@ namespace FMOD.Studio
 
         public bool isValid() => State != null;
 
-        public void loadSampleData()
-        {
-            if (isValid())
-            {
-                State.SampleDataLoaded = true;
-            }
-        }
+        public void loadSampleData() => State.SampleDataLoaded = true;
 
-        public void unloadSampleData()
-        {
-            if (isValid())
-            {
-                State.SampleDataLoaded = false;
-            }
-        }
+        public void unloadSampleData() => State.SampleDataLoaded = false;
 
         public void createInstance(out EventInstance instance)
         {
@@ -91,52 +79,27 @@ namespace FMOD.Studio
 
         public bool isValid() => State is { Released: false };
 
-        public void start()
+        public void start() => Tell(state =>
         {
-            if (isValid())
-            {
-                State.Playing = true;
-                State.Starts++;
-            }
-        }
+            state.Playing = true;
+            state.Starts++;
+        });
 
-        public void stop(STOP_MODE mode)
-        {
-            if (isValid())
-            {
-                State.Playing = false;
-            }
-        }
+        public void stop(STOP_MODE mode) => Tell(state => state.Playing = false);
 
-        public void release()
-        {
-            if (isValid())
-            {
-                State.Released = true;
-            }
-        }
+        public void release() => Tell(state => state.Released = true);
 
-        public void setVolume(float volume)
-        {
-            if (isValid())
-            {
-                State.Volume = volume;
-            }
-        }
+        public void setVolume(float volume) => Tell(state => state.Volume = volume);
 
-        public void set3DAttributes(ATTRIBUTES_3D attributes)
-        {
-            if (isValid())
-            {
-                State.Position = attributes.position;
-            }
-        }
+        public void set3DAttributes(ATTRIBUTES_3D attributes) => Tell(state => state.Position = attributes.position);
 
-        public void setParameterByNameWithLabel(string name, string label, bool ignoreseekspeed = false)
+        public void setParameterByNameWithLabel(string name, string label, bool ignoreseekspeed = false) => Tell(state => state.Labels[name] = label);
+
+        private void Tell(System.Action<EventState> change)
         {
             if (isValid())
             {
-                State.Labels[name] = label;
+                change(State);
             }
         }
     }
