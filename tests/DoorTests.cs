@@ -22,13 +22,9 @@ namespace Tests
             particles = Add<ParticleSystem>();
             destroyedParticles = Add<ParticleSystem>();
             Object.Destroy(destroyedParticles.gameObject);
-            Host.Set(door, "animator", animator);
-            Host.Set(door, "doorClip", new EventReference { Path = "event:/Door" });
-            Host.Set(door, "paramName", "Door");
-            Host.Set(door, "labelToOpening", "Opening");
-            Host.Set(door, "labelToFinish", "Finish");
-            Host.Set(door, "timeScale", 0.5f);
-            Host.Set(door, "particles", new List<ParticleSystem> { destroyedParticles, particles });
+            Set(door, ("animator", animator), ("doorClip", new EventReference { Path = "event:/Door" }),
+                ("paramName", "Door"), ("labelToOpening", "Opening"), ("labelToFinish", "Finish"),
+                ("timeScale", 0.5f), ("particles", new List<ParticleSystem> { destroyedParticles, particles }));
             Host.Set(zone.AddComponent<DoorZone>(), "doorFrame", door);
             Host.Step(Frame);
         }

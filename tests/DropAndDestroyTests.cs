@@ -52,8 +52,7 @@ namespace Tests
             spot.position = new Vector3(4, 5, 6);
             foreach (var me in new[] { plain, moved, empty })
             {
-                Host.Set(me, "timeToDestroy", 0.5f);
-                Host.Set(me, "prefab", me == empty ? null : prefab);
+                Set(me, ("timeToDestroy", 0.5f), ("prefab", me == empty ? null : prefab));
             }
 
             Host.Set(moved, "overridePrefabPosition", spot);

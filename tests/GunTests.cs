@@ -16,7 +16,6 @@ namespace Tests
         {
             var gun = Add<ExtGunBase>();
             gun.Ammo = gun.gameObject.AddComponent<HVRAmmo>();
-            gun.Ammo.MaxCount = rounds;
             Host.Set(gun.Ammo, "currentCount", rounds);
             gun.DamageProvider = gun.gameObject.AddComponent<HVRDamageProvider>();
             gun.DamageProvider.Damage = 10;
@@ -53,11 +52,10 @@ namespace Tests
             var body = Target<DamageHandler>(new Vector3(2, 0, 5));
             OnDamage(head).AddListener(tree.OnHit);
             OnDamage(body).AddListener(tree.OnHit);
-            Host.Set(tree, "treeOwner", tree.GetComponent<BehaviourTreeOwner>());
-            Host.Set(tree, "head", new Collider[] { head.GetComponent<Collider>() });
-            Host.Set(tree, "body", new Collider[] { body.GetComponent<Collider>() });
-            Host.Set(tree, "nameVariableHit", "Hit");
-            Host.Set(tree, "nameVariableDeath", "Death");
+            Set(tree, ("treeOwner", tree.GetComponent<BehaviourTreeOwner>()),
+                ("head", new Collider[] { head.GetComponent<Collider>() }),
+                ("body", new Collider[] { body.GetComponent<Collider>() }), ("nameVariableHit", "Hit"),
+                ("nameVariableDeath", "Death"));
             var gun = Gun(3, 0);
             Host.Step(Frame);
 
@@ -136,9 +134,7 @@ namespace Tests
             var text = Add<TMP_Text>();
             var model = new GameObject("Bullet");
             ammo.MaxCount = 2;
-            Host.Set(ammo, "currentCount", 1);
-            Host.Set(ammo, "ammoCountText", text);
-            Host.Set(ammo, "bulletModel", model);
+            Set(ammo, ("currentCount", 1), ("ammoCountText", text), ("bulletModel", model));
             Host.Step(Frame);
             Assert.Equal(("1", true), (text.text, model.activeSelf));
 

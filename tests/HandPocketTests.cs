@@ -13,9 +13,7 @@ namespace Tests
             var canvas = Add<Canvas>();
             var hitBlocker = new GameObject("Blocker");
             canvas.enabled = false;
-            Host.Set(pocket, "cam", cam);
-            Host.Set(pocket, "canvas", canvas);
-            Host.Set(pocket, "hitBlocker", hitBlocker);
+            Set(pocket, ("cam", cam), ("canvas", canvas), ("hitBlocker", hitBlocker));
 
             // The dot of the forwards is the cosine of the angle between them.
             bool ShownAt(float degrees)

@@ -19,10 +19,9 @@ namespace Tests
             right.SetParent(body.transform);
             left.localPosition = new Vector3(-0.2f, 0, 0);
             right.localPosition = new Vector3(0.2f, 0, 0);
-            Host.Set(body, "distanceToStep", 0.25f);
-            Host.Set(body, "timeAnimation", 0.25f);
-            Host.Set(body, "targets", new List<IKTarget> { new() { IK = left }, new() { IK = right } });
-            Host.Set(body, "timing", new List<float> { 0, 0.5f });
+            Set(body, ("distanceToStep", 0.25f), ("timeAnimation", 0.25f),
+                ("targets", new List<IKTarget> { new() { IK = left }, new() { IK = right } }),
+                ("timing", new List<float> { 0, 0.5f }));
             Host.Step(Frame);
         }
 

@@ -27,6 +27,15 @@ namespace Tests
             return new GameObject(name ?? typeof(T).Name).AddComponent<T>();
         }
 
+        /// <summary>Sets serialized fields as the inspector does.</summary>
+        protected static void Set(object target, params (string Field, object Value)[] fields)
+        {
+            foreach (var (field, value) in fields)
+            {
+                Host.Set(target, field, value);
+            }
+        }
+
         protected static void Run(float seconds, float deltaTime = Frame)
         {
             for (var frames = (int)Math.Round(seconds / deltaTime); frames > 0; frames--)

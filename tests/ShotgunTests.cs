@@ -37,14 +37,9 @@ namespace Tests
             hand = Add<HVRHandGrabber>();
             var eject = new GameObject("Eject").transform;
             eject.rotation = Quaternion.Euler(-90, 0, 0);
-            foreach (var (field, value) in new (string, object)[]
-            {
-                ("maxAngle", 90f), ("stab", stab), ("sounds", sounds), ("magazineSocket", socket), ("magazineBag", bag),
-                ("ejectTransform", eject), ("delayToActivateGrab", 0.5f), ("reloadGrabbable", barrel)
-            })
-            {
-                Host.Set(reload, field, value);
-            }
+            Set(reload, ("maxAngle", 90f), ("stab", stab), ("sounds", sounds), ("magazineSocket", socket),
+                ("magazineBag", bag), ("ejectTransform", eject), ("delayToActivateGrab", 0.5f),
+                ("reloadGrabbable", barrel));
 
             barrel.Grabbed.AddListener((grabber, grabbable) => reload.Grab());
             barrel.Released.AddListener((grabber, grabbable) => reload.Release());
@@ -63,9 +58,8 @@ namespace Tests
             shell = Add<WeaponAmmo>();
             shell.gameObject.AddComponent<HVRGrabbable>();
             shell.gameObject.AddComponent<Rigidbody>();
-            Host.Set(shell, "currentCount", 1);
-            Host.Set(shell, "ammoCountText", shell.gameObject.AddComponent<TMP_Text>());
-            Host.Set(shell, "bulletModel", new GameObject("Round"));
+            Set(shell, ("currentCount", 1), ("ammoCountText", shell.gameObject.AddComponent<TMP_Text>()),
+                ("bulletModel", new GameObject("Round")));
             Run(0.5f);
         }
 

@@ -20,17 +20,9 @@ namespace FMOD.Studio
         IMMEDIATE
     }
 
-    /// <summary>
-    /// What an event description or instance was told.
-    /// </summary>
+    /// <summary>What an event description or instance was told.</summary>
     public class EventState
     {
-        internal EventState(string path)
-        {
-            Path = path;
-        }
-
-        public string Path { get; }
         public bool SampleDataLoaded { get; internal set; }
         public bool Playing { get; internal set; }
         public int Starts { get; internal set; }
@@ -41,15 +33,10 @@ namespace FMOD.Studio
         public Dictionary<string, string> Labels { get; } = new();
     }
 
-    /// <summary>
-    /// A handle to an event's description; a default one is not valid.
-    /// </summary>
+    /// <summary>A handle to an event's description; a default one is not valid.</summary>
     public struct EventDescription
     {
-        internal EventDescription(EventState state)
-        {
-            State = state;
-        }
+        internal EventDescription(EventState state) => State = state;
 
         public EventState State { get; }
 
@@ -61,19 +48,14 @@ namespace FMOD.Studio
 
         public void createInstance(out EventInstance instance)
         {
-            instance = isValid() ? new EventInstance(new EventState(State.Path)) : default;
+            instance = isValid() ? new EventInstance(new EventState()) : default;
         }
     }
 
-    /// <summary>
-    /// A handle; a default or released one is not valid and ignores every call.
-    /// </summary>
+    /// <summary>A handle; a default or released one is not valid and ignores every call.</summary>
     public struct EventInstance
     {
-        internal EventInstance(EventState state)
-        {
-            State = state;
-        }
+        internal EventInstance(EventState state) => State = state;
 
         public EventState State { get; }
 
@@ -116,7 +98,7 @@ namespace FMODUnity
     {
         public static EventDescription GetEventDescription(EventReference eventReference)
         {
-            return new EventDescription(new EventState(eventReference.Path));
+            return new EventDescription(new EventState());
         }
 
         public static EventInstance CreateInstance(EventReference eventReference)

@@ -20,9 +20,7 @@ namespace HurricaneVR.Framework.Components
         }
     }
 
-    /// <summary>
-    /// Loses the provider's Damage from its Life and destroys its object at zero.
-    /// </summary>
+    /// <summary>Loses the provider's Damage from its Life and destroys its object at zero.</summary>
     public class HVRDamageHandler : HVRDamageHandlerBase
     {
         public float Life = 100f;

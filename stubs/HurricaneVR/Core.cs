@@ -7,9 +7,7 @@ using UnityEngine.Events;
 
 namespace HurricaneVR.Framework.Core
 {
-    /// <summary>
-    /// A disabled one can't be grabbed.
-    /// </summary>
+    /// <summary>A disabled one can't be grabbed.</summary>
     public class HVRGrabbable : MonoBehaviour
     {
         public UnityEvent<HVRGrabberBase, HVRGrabbable> Grabbed;
@@ -38,9 +36,7 @@ namespace HurricaneVR.Framework.Core.Grabbers
 
         public HVRGrabbable GrabbedTarget { get; private set; }
 
-        /// <summary>
-        /// Host: the player's hand or a socket taking a grabbable; refused while either is disabled.
-        /// </summary>
+        /// <summary>Host: the player's hand or a socket taking a grabbable; refused while either is disabled.</summary>
         public bool TryGrab(HVRGrabbable grabbable)
         {
             if (!enabled || !grabbable.enabled || GrabbedTarget)
@@ -69,15 +65,10 @@ namespace HurricaneVR.Framework.Core.Grabbers
             OnReleased(grabbable);
         }
 
-        protected virtual void OnReleased(HVRGrabbable grabbable)
-        {
-            grabbable.Released.Invoke(this, grabbable);
-        }
+        protected virtual void OnReleased(HVRGrabbable grabbable) => grabbable.Released.Invoke(this, grabbable);
     }
 
-    /// <summary>
-    /// The player's hand: its releases also raise the grabbable's HandReleased.
-    /// </summary>
+    /// <summary>The player's hand: its releases also raise the grabbable's HandReleased.</summary>
     public class HVRHandGrabber : HVRGrabberBase
     {
         protected override void OnReleased(HVRGrabbable grabbable)

@@ -9,9 +9,7 @@ using UnityEngine.Events;
 
 namespace HurricaneVR.Framework.Weapons
 {
-    /// <summary>
-    /// Keeps the names of the sounds it played, in order; nothing is heard.
-    /// </summary>
+    /// <summary>Keeps the names of the sounds it played, in order; nothing is heard.</summary>
     public class HVRGunSounds : MonoBehaviour
     {
         public List<string> Played;
@@ -44,15 +42,9 @@ namespace HurricaneVR.Framework.Weapons
         {
         }
 
-        public virtual void AddBullet()
-        {
-            currentCount++;
-        }
+        public virtual void AddBullet() => currentCount++;
 
-        public virtual bool CanAddBullet()
-        {
-            return currentCount < MaxCount;
-        }
+        public virtual bool CanAddBullet() => currentCount < MaxCount;
 
         public virtual bool TryAddBullet()
         {
@@ -73,9 +65,7 @@ namespace HurricaneVR.Framework.Weapons
             }
         }
 
-        /// <summary>
-        /// Empties the ammo and removes its object.
-        /// </summary>
+        /// <summary>Empties the ammo and removes its object.</summary>
         public virtual void StartDestroy()
         {
             currentCount = 0;
@@ -83,16 +73,12 @@ namespace HurricaneVR.Framework.Weapons
         }
     }
 
-    /// <summary>
-    /// A socket that holds a magazine or shell.
-    /// </summary>
+    /// <summary>A socket that holds a magazine or shell.</summary>
     public class HVRMagazineSocket : HVRGrabberBase
     {
     }
 
-    /// <summary>
-    /// The shotgun's ammo: its round is that of the shell its socket holds.
-    /// </summary>
+    /// <summary>The shotgun's ammo: its round is that of the shell its socket holds.</summary>
     public class HVRShotgunMagazine : HVRAmmo
     {
         public HVRMagazineSocket MagazineSocket;
@@ -113,9 +99,7 @@ namespace HurricaneVR.Framework.Weapons
 
 namespace HurricaneVR.Framework.Weapons.Guns
 {
-    /// <summary>
-    /// The host raises EjectReached as a full pull would.
-    /// </summary>
+    /// <summary>The host raises EjectReached as a full pull would.</summary>
     public class HVRCockingHandle : MonoBehaviour
     {
         public UnityEvent EjectReached;
@@ -131,9 +115,7 @@ namespace HurricaneVR.Framework.Weapons.Guns
         public float Cooldown = 0.1f;
         public GameObject ChamberedCasing;
 
-        /// <summary>
-        /// Host: what a fired bullet is copied from; a new empty object where none is set.
-        /// </summary>
+        /// <summary>Host: what a fired bullet is copied from; a new empty object where none is set.</summary>
         public GameObject BulletPrefab;
 
         private float nextShotTime;
@@ -167,19 +149,11 @@ namespace HurricaneVR.Framework.Weapons.Guns
             }
         }
 
-        protected virtual bool CanFire()
-        {
-            return Ammo && !Ammo.IsEmpty && Time.time >= nextShotTime;
-        }
+        protected virtual bool CanFire() => Ammo && !Ammo.IsEmpty && Time.time >= nextShotTime;
 
-        protected virtual void OnFire(Vector3 direction)
-        {
-            FireBullet(direction);
-        }
+        protected virtual void OnFire(Vector3 direction) => FireBullet(direction);
 
-        /// <summary>
-        /// Raycasts from the gun; a hit gets a bullet object that is gone after the frame.
-        /// </summary>
+        /// <summary>Raycasts from the gun; a hit gets a bullet object that is gone after the frame.</summary>
         protected void FireBullet(Vector3 direction)
         {
             if (!Physics.Raycast(new Ray(transform.position, direction), out var hit, Mathf.Infinity, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore))
@@ -192,9 +166,7 @@ namespace HurricaneVR.Framework.Weapons.Guns
             Destroy(bullet);
         }
 
-        /// <summary>
-        /// Hands the hit and the damage to the struck collider's damage handler.
-        /// </summary>
+        /// <summary>Hands the hit and the damage to the struck collider's damage handler.</summary>
         protected virtual void OnHit(GameObject bullet, RaycastHit hit, Vector3 direction)
         {
             var handler = hit.collider.GetComponent<HVRDamageHandlerBase>();
@@ -205,9 +177,7 @@ namespace HurricaneVR.Framework.Weapons.Guns
             }
         }
 
-        /// <summary>
-        /// Shows the muzzle smoke for MuzzleSmokeTime seconds.
-        /// </summary>
+        /// <summary>Shows the muzzle smoke for MuzzleSmokeTime seconds.</summary>
         protected virtual void Smoke()
         {
             if (MuzzleSmoke)
@@ -221,10 +191,7 @@ namespace HurricaneVR.Framework.Weapons.Guns
         {
         }
 
-        protected void EjectCasing()
-        {
-            ChamberedCasing.SetActive(false);
-        }
+        protected void EjectCasing() => ChamberedCasing.SetActive(false);
 
         private IEnumerator HideSmoke()
         {

@@ -15,10 +15,7 @@ namespace NodeCanvas.Framework
     {
         public object value { get; private set; }
 
-        public void SetValueBoxed(object newValue)
-        {
-            value = newValue;
-        }
+        public void SetValueBoxed(object newValue) => value = newValue;
     }
 }
 

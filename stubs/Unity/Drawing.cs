@@ -7,9 +7,7 @@ namespace UnityEngine
 {
     public class Animator : Behaviour
     {
-        /// <summary>
-        /// Host: the state and normalized time it was last told to play.
-        /// </summary>
+        /// <summary>Host: the state and normalized time it was last told to play.</summary>
         public int PlayedState { get; private set; }
 
         public float NormalizedTime { get; private set; }
@@ -29,9 +27,7 @@ namespace UnityEngine
 
         public bool isPlaying { get; private set; }
 
-        /// <summary>
-        /// Host: how often Play was called.
-        /// </summary>
+        /// <summary>Host: how often Play was called.</summary>
         public int PlayCount { get; private set; }
 
         public MainModule main => new(this);
@@ -42,22 +38,14 @@ namespace UnityEngine
             PlayCount++;
         }
 
-        public void Stop()
-        {
-            isPlaying = false;
-        }
+        public void Stop() => isPlaying = false;
 
-        /// <summary>
-        /// Writes through to its system.
-        /// </summary>
+        /// <summary>Writes through to its system.</summary>
         public struct MainModule
         {
             private readonly ParticleSystem system;
 
-            internal MainModule(ParticleSystem system)
-            {
-                this.system = system;
-            }
+            internal MainModule(ParticleSystem system) => this.system = system;
 
             public bool loop
             {
@@ -71,10 +59,7 @@ namespace UnityEngine
     {
         private readonly Dictionary<int, Vector4> vectors;
 
-        public Material(Material source = null)
-        {
-            vectors = source == null ? new() : new(source.vectors);
-        }
+        public Material(Material source = null) => vectors = source == null ? new() : new(source.vectors);
 
         public void SetVector(int nameID, Vector4 value) => vectors[nameID] = value;
 
@@ -87,9 +72,7 @@ namespace UnityEngine
 
         public Material sharedMaterial { get; set; }
 
-        /// <summary>
-        /// A copy of the shared material, made for this renderer on first use.
-        /// </summary>
+        /// <summary>A copy of the shared material, made for this renderer on first use.</summary>
         public Material material => instance ??= new Material(sharedMaterial);
     }
 
@@ -118,10 +101,7 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static void Log(object message)
-        {
-            Console.WriteLine(message);
-        }
+        public static void Log(object message) => Console.WriteLine(message);
 
         public static void DrawRay(Vector3 start, Vector3 dir, Color color)
         {

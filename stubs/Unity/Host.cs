@@ -7,9 +7,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    /// <summary>
-    /// Plays the engine's part: one Step is one frame of the loop over the live objects.
-    /// </summary>
+    /// <summary>Plays the engine's part: one Step is one frame of the loop over the live objects.</summary>
     public static class Host
     {
         private const BindingFlags Declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
@@ -17,21 +15,15 @@ namespace UnityEngine
         private static readonly List<(Object target, float time)> pendingDestroys = new();
         private static readonly List<Coroutine> coroutines = new();
 
-        /// <summary>
-        /// The live objects of the scene.
-        /// </summary>
+        /// <summary>The live objects of the scene.</summary>
         public static List<GameObject> Objects { get; } = new();
 
-        /// <summary>
-        /// What Gizmos and Debug drew during the last Step.
-        /// </summary>
+        /// <summary>What Gizmos and Debug drew during the last Step.</summary>
         public static List<Drawing> Drawings { get; } = new();
 
         internal static int Frame { get; private set; }
 
-        /// <summary>
-        /// An empty scene at time 0.
-        /// </summary>
+        /// <summary>An empty scene at time 0.</summary>
         public static void Reset()
         {
             Objects.Clear();
@@ -73,22 +65,12 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>
-        /// Sets a serialized field, private ones included, as the inspector does.
-        /// </summary>
-        public static void Set(object target, string field, object value)
-        {
-            Field(target, field).SetValue(target, value);
-        }
+        /// <summary>Sets a serialized field, private ones included, as the inspector does.</summary>
+        public static void Set(object target, string field, object value) => Field(target, field).SetValue(target, value);
 
-        public static T Get<T>(object target, string field)
-        {
-            return (T)Field(target, field).GetValue(target);
-        }
+        public static T Get<T>(object target, string field) => (T)Field(target, field).GetValue(target);
 
-        /// <summary>
-        /// Calls the message method of that name, as Unity finds it, with the argument where it takes one.
-        /// </summary>
+        /// <summary>Calls the message method of that name, as Unity finds it, with the argument where it takes one.</summary>
         internal static void Send(Component target, string message, object argument = null)
         {
             for (var type = target.GetType(); type != null; type = type.BaseType)
@@ -103,9 +85,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>
-        /// What loading a scene does: null serialized lists, arrays and events get empty instances.
-        /// </summary>
+        /// <summary>What loading a scene does: null serialized lists, arrays and events get empty instances.</summary>
         internal static void Load(Component component)
         {
             for (var type = component.GetType(); type != typeof(Component); type = type.BaseType)
@@ -124,10 +104,7 @@ namespace UnityEngine
             }
         }
 
-        internal static void Destroy(Object target, float delay)
-        {
-            pendingDestroys.Add((target, Time.time + delay));
-        }
+        internal static void Destroy(Object target, float delay) => pendingDestroys.Add((target, Time.time + delay));
 
         internal static Coroutine Start(Coroutine coroutine)
         {
@@ -139,20 +116,11 @@ namespace UnityEngine
             return coroutine;
         }
 
-        internal static void Stop(Coroutine coroutine)
-        {
-            coroutines.Remove(coroutine);
-        }
+        internal static void Stop(Coroutine coroutine) => coroutines.Remove(coroutine);
 
-        private static bool Enabled(Component component)
-        {
-            return component is not Behaviour behaviour || behaviour.enabled;
-        }
+        private static bool Enabled(Component component) => component is not Behaviour behaviour || behaviour.enabled;
 
-        private static bool Updated(Component component)
-        {
-            return component.started && Enabled(component);
-        }
+        private static bool Updated(Component component) => component.started && Enabled(component);
 
         private static void Run(Func<Component, bool> which, Action<Component> action)
         {
@@ -234,8 +202,6 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>
-    /// One line or wire sphere drawn by Gizmos or Debug, with its colour.
-    /// </summary>
+    /// <summary>One line or wire sphere drawn by Gizmos or Debug, with its colour.</summary>
     public record Drawing(string Shape, Vector3 From, Vector3 To, float Radius, Color Color);
 }

@@ -12,17 +12,10 @@ namespace UnityEngine
 
         public virtual string name { get; set; }
 
-        /// <summary>
-        /// False for null and for destroyed objects.
-        /// </summary>
-        public static implicit operator bool(Object obj)
-        {
-            return obj is not null && !obj.destroyed;
-        }
+        /// <summary>False for null and for destroyed objects.</summary>
+        public static implicit operator bool(Object obj) => obj is not null && !obj.destroyed;
 
-        /// <summary>
-        /// A copy named "…(Clone)" with copies of the original's components, awoken at the next Step.
-        /// </summary>
+        /// <summary>A copy named "…(Clone)" with copies of the original's components, awoken at the next Step.</summary>
         public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation)
         {
             var copy = new GameObject(original.name + "(Clone)") { tag = original.tag, layer = original.layer };
@@ -36,13 +29,8 @@ namespace UnityEngine
             return copy;
         }
 
-        /// <summary>
-        /// Destroys the object at the end of the first Step that is t seconds or more from now.
-        /// </summary>
-        public static void Destroy(Object obj, float t = 0)
-        {
-            Host.Destroy(obj, t);
-        }
+        /// <summary>Destroys the object at the end of the first Step that is t seconds or more from now.</summary>
+        public static void Destroy(Object obj, float t = 0) => Host.Destroy(obj, t);
     }
 
     public class GameObject : Object
@@ -66,14 +54,9 @@ namespace UnityEngine
 
         internal bool activeInHierarchy => activeSelf && (transform.parent is null || transform.parent.gameObject.activeInHierarchy);
 
-        public void SetActive(bool value)
-        {
-            activeSelf = value;
-        }
+        public void SetActive(bool value) => activeSelf = value;
 
-        /// <summary>
-        /// Host: adds a component as a loaded scene holds it; its Awake waits for the next Step.
-        /// </summary>
+        /// <summary>Host: adds a component as a loaded scene holds it; its Awake waits for the next Step.</summary>
         public T AddComponent<T>() where T : Component, new()
         {
             var component = new T();
@@ -82,14 +65,9 @@ namespace UnityEngine
             return component;
         }
 
-        public T GetComponent<T>()
-        {
-            return components.Where(component => component).OfType<T>().FirstOrDefault();
-        }
+        public T GetComponent<T>() => components.Where(component => component).OfType<T>().FirstOrDefault();
 
-        /// <summary>
-        /// Calls the method of that name on every component; the host hands contacts over this way.
-        /// </summary>
+        /// <summary>Calls the method of that name on every component; the host hands contacts over this way.</summary>
         public void SendMessage(string methodName, object value)
         {
             foreach (var component in components.ToList())
@@ -120,15 +98,9 @@ namespace UnityEngine
             set => gameObject.name = value;
         }
 
-        public T GetComponent<T>()
-        {
-            return gameObject.GetComponent<T>();
-        }
+        public T GetComponent<T>() => gameObject.GetComponent<T>();
 
-        public bool CompareTag(string tag)
-        {
-            return gameObject.tag == tag;
-        }
+        public bool CompareTag(string tag) => gameObject.tag == tag;
 
         internal Component Copy()
         {
@@ -143,9 +115,7 @@ namespace UnityEngine
     {
         private bool isEnabled = true;
 
-        /// <summary>
-        /// Turning it off sends OnDisable.
-        /// </summary>
+        /// <summary>Turning it off sends OnDisable.</summary>
         public bool enabled
         {
             get => isEnabled;
@@ -163,18 +133,10 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        /// <summary>
-        /// Runs the routine to its first yield at once; Host resumes it each Step after.
-        /// </summary>
-        public Coroutine StartCoroutine(IEnumerator routine)
-        {
-            return Host.Start(new Coroutine(this, routine));
-        }
+        /// <summary>Runs the routine to its first yield at once; Host resumes it each Step after.</summary>
+        public Coroutine StartCoroutine(IEnumerator routine) => Host.Start(new Coroutine(this, routine));
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            Host.Stop(routine);
-        }
+        public void StopCoroutine(Coroutine routine) => Host.Stop(routine);
     }
 
     public sealed class Coroutine
@@ -192,9 +154,7 @@ namespace UnityEngine
 
         internal bool Ready => Host.Frame >= resumeFrame && Time.time >= resumeTime;
 
-        /// <summary>
-        /// Runs to the next yield: null waits a frame, WaitForSeconds that long.
-        /// </summary>
+        /// <summary>Runs to the next yield: null waits a frame, WaitForSeconds that long.</summary>
         internal bool Advance()
         {
             if (!routine.MoveNext())
@@ -212,15 +172,10 @@ namespace UnityEngine
     {
         internal readonly float seconds;
 
-        public WaitForSeconds(float seconds)
-        {
-            this.seconds = seconds;
-        }
+        public WaitForSeconds(float seconds) => this.seconds = seconds;
     }
 
-    /// <summary>
-    /// Position and rotation, local to the parent; scale is not kept.
-    /// </summary>
+    /// <summary>Position and rotation, local to the parent; scale is not kept.</summary>
     public class Transform : Component
     {
         private readonly List<Transform> children = new();
@@ -244,14 +199,9 @@ namespace UnityEngine
 
         public Vector3 forward => rotation * Vector3.forward;
 
-        public Vector3 TransformDirection(Vector3 direction)
-        {
-            return rotation * direction;
-        }
+        public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
 
-        /// <summary>
-        /// Host: moves the transform under another, keeping its place in the world.
-        /// </summary>
+        /// <summary>Host: moves the transform under another, keeping its place in the world.</summary>
         public void SetParent(Transform newParent)
         {
             var (worldPosition, worldRotation) = (position, rotation);
@@ -262,9 +212,6 @@ namespace UnityEngine
             rotation = worldRotation;
         }
 
-        internal IEnumerable<Transform> Hierarchy()
-        {
-            return children.SelectMany(child => child.Hierarchy()).Prepend(this);
-        }
+        internal IEnumerable<Transform> Hierarchy() => children.SelectMany(child => child.Hierarchy()).Prepend(this);
     }
 }

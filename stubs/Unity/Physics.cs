@@ -37,9 +37,7 @@ namespace UnityEngine
 
     public abstract class Collider : Component
     {
-        /// <summary>
-        /// The point of the collider nearest the position; the position itself when inside.
-        /// </summary>
+        /// <summary>The point of the collider nearest the position; the position itself when inside.</summary>
         public abstract Vector3 ClosestPoint(Vector3 position);
     }
 
@@ -62,9 +60,7 @@ namespace UnityEngine
     {
         public const int DefaultRaycastLayers = -5;
 
-        /// <summary>
-        /// The nearest collider that the ray meets within the distance; one around its origin is not met.
-        /// </summary>
+        /// <summary>The nearest collider that the ray meets within the distance; one around its origin is not met.</summary>
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction)
         {
             hitInfo = Cast(ray.origin, 0, ray.direction, maxDistance, layerMask)
@@ -74,9 +70,7 @@ namespace UnityEngine
             return hitInfo.collider is not null;
         }
 
-        /// <summary>
-        /// Every collider the swept sphere touches; those it overlaps at the start come back with point zero.
-        /// </summary>
+        /// <summary>Every collider the swept sphere touches; those it overlaps at the start come back with point zero.</summary>
         public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction)
         {
             return Cast(origin, radius, direction, maxDistance, layerMask).ToArray();
@@ -119,45 +113,19 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>
-    /// A contact, made by the host.
-    /// </summary>
-    public class Collision
-    {
-        public Collision(Vector3 relativeVelocity, params ContactPoint[] contacts)
-        {
-            this.relativeVelocity = relativeVelocity;
-            this.contacts = contacts;
-        }
+    /// <summary>A contact, made by the host.</summary>
+    public record Collision(Vector3 relativeVelocity, params ContactPoint[] contacts);
 
-        public Vector3 relativeVelocity { get; }
-
-        public ContactPoint[] contacts { get; }
-    }
-
-    public struct ContactPoint
-    {
-        public ContactPoint(Vector3 point)
-        {
-            this.point = point;
-        }
-
-        public Vector3 point { get; }
-    }
+    public record struct ContactPoint(Vector3 point);
 
     public class Rigidbody : Component
     {
         public bool useGravity { get; set; } = true;
 
-        /// <summary>
-        /// With no simulation, a force adds to it at once.
-        /// </summary>
+        /// <summary>With no simulation, a force adds to it at once.</summary>
         public Vector3 velocity { get; private set; }
 
-        public void AddForce(Vector3 force)
-        {
-            velocity += force;
-        }
+        public void AddForce(Vector3 force) => velocity += force;
     }
 
     public struct JointLimits

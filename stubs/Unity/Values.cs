@@ -57,9 +57,7 @@ namespace UnityEngine
         public static Vector3 operator -(Vector3 a, Vector3 b) => new(a.x - b.x, a.y - b.y, a.z - b.z);
         public static Vector3 operator *(Vector3 a, float d) => new(a.x * d, a.y * d, a.z * d);
 
-        /// <summary>
-        /// Equal within 1e-5, as in Unity.
-        /// </summary>
+        /// <summary>Equal within 1e-5, as in Unity.</summary>
         public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 1e-10f;
         public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
     }
@@ -89,13 +87,8 @@ namespace UnityEngine
 
         public static Quaternion identity => new(0, 0, 0, 1);
 
-        /// <summary>
-        /// Host: degrees about z, then x, then y, as in Unity.
-        /// </summary>
-        public static Quaternion Euler(float x, float y, float z)
-        {
-            return Axis(y, 0, 1, 0) * Axis(x, 1, 0, 0) * Axis(z, 0, 0, 1);
-        }
+        /// <summary>Host: degrees about z, then x, then y, as in Unity.</summary>
+        public static Quaternion Euler(float x, float y, float z) => Axis(y, 0, 1, 0) * Axis(x, 1, 0, 0) * Axis(z, 0, 0, 1);
 
         internal static Quaternion Inverse(Quaternion q) => new(-q.x, -q.y, -q.z, q.w);
 
@@ -186,17 +179,12 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>
-    /// Linear between its keys, held at the ends.
-    /// </summary>
+    /// <summary>Linear between its keys, held at the ends.</summary>
     public class AnimationCurve
     {
         private readonly Keyframe[] keys;
 
-        public AnimationCurve(params Keyframe[] keys)
-        {
-            this.keys = keys;
-        }
+        public AnimationCurve(params Keyframe[] keys) => this.keys = keys;
 
         public float Evaluate(float time)
         {
