@@ -73,15 +73,11 @@ namespace UnityEngine
         /// <summary>Calls the message method of that name, as Unity finds it, with the argument where it takes one.</summary>
         internal static void Send(Component target, string message, object argument = null)
         {
-            for (var type = target.GetType(); type != null; type = type.BaseType)
+            var method = FindDeclared(target, type => type.GetMethod(message, Declared));
+            if (method != null)
             {
-                var method = type.GetMethod(message, Declared);
-                if (method != null)
-                {
-                    var arguments = method.GetParameters().Length == 0 ? null : new[] { argument };
-                    method.Invoke(target, BindingFlags.DoNotWrapExceptions, null, arguments, null);
-                    return;
-                }
+                var arguments = method.GetParameters().Length == 0 ? null : new[] { argument };
+                method.Invoke(target, BindingFlags.DoNotWrapExceptions, null, arguments, null);
             }
         }
 
@@ -189,16 +185,21 @@ namespace UnityEngine
 
         private static FieldInfo Field(object target, string name)
         {
+            return FindDeclared(target, type => type.GetField(name, Declared)) ?? throw new MissingFieldException(target.GetType().Name, name);
+        }
+
+        /// <summary>The first member that the lookup finds on the target's type or, as Unity looks, on a base type.</summary>
+        private static T FindDeclared<T>(object target, Func<Type, T> lookup) where T : MemberInfo
+        {
             for (var type = target.GetType(); type != null; type = type.BaseType)
             {
-                var field = type.GetField(name, Declared);
-                if (field != null)
+                if (lookup(type) is { } member)
                 {
-                    return field;
+                    return member;
                 }
             }
 
-            throw new MissingFieldException(target.GetType().Name, name);
+            return null;
         }
     }
 

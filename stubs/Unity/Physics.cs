@@ -88,7 +88,8 @@ namespace UnityEngine
             {
                 // A sphere cast against a sphere is a ray cast against the sphere grown by the cast's radius.
                 var reach = collider.radius + radius;
-                var fromCenter = origin - collider.worldCenter;
+                var center = collider.worldCenter;
+                var fromCenter = origin - center;
                 if (fromCenter.sqrMagnitude <= reach * reach)
                 {
                     yield return new RaycastHit { collider = collider };
@@ -106,7 +107,7 @@ namespace UnityEngine
                 if (distance <= maxDistance)
                 {
                     var sphereCenter = origin + direction * distance;
-                    var point = collider.worldCenter + (sphereCenter - collider.worldCenter).normalized * collider.radius;
+                    var point = center + (sphereCenter - center).normalized * collider.radius;
                     yield return new RaycastHit { collider = collider, distance = distance, point = point };
                 }
             }
