@@ -105,7 +105,7 @@ namespace Tests
                 Host.Step(Frame);
                 return Emission;
             }).ToList();
-            Assert.Equal((1f, 0f), (blink.Max(), blink.Last()));
+            Assert.Equal((1f, 0f, false), (blink.Max(), blink.Last(), Beep.Playing));
 
             hand.ForceRelease();
             hand.TryGrab(body);

@@ -128,8 +128,8 @@ public class GrenadeWeapon : MonoBehaviour
         float t = 0;
         bool inverse = false;
         // Fades emission up to full over about one second, then back down; the loop ends once t
-        // goes below zero.
-        while (t >= 0)
+        // is back at zero.
+        while (!inverse || t > 0)
         {
             if (!inverse)
             {
