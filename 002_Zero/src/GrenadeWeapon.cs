@@ -92,6 +92,8 @@ public class GrenadeWeapon : MonoBehaviour
     {
         activator.OnReady -= OnReady;
         grabbable.HandReleased.RemoveListener(Release);
+        soundInstance.stop(STOP_MODE.IMMEDIATE);
+        soundInstance.release();
     }
 
     /// <summary>
