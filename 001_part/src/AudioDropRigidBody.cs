@@ -25,6 +25,9 @@ public class AudioDropRigidBody : MonoBehaviour
         {
             eventDescription.unloadSampleData();
         }
+
+        // A drop still sounding plays out; FMOD frees the instance once it ends.
+        instance.release();
     }
 
     private void OnCollisionEnter(Collision other)
