@@ -39,6 +39,12 @@ public class DoorFrame : MonoBehaviour
         eventInstance.set3DAttributes(RuntimeUtils.To3DAttributes(transform.position));
     }
 
+    private void OnDestroy()
+    {
+        eventInstance.stop(STOP_MODE.IMMEDIATE);
+        eventInstance.release();
+    }
+
     private void Update()
     {
         // Frame step scaled by timeScale; with timeScale 0.5 a full open takes 2 seconds.
