@@ -48,26 +48,26 @@ public class DoorFrame : MonoBehaviour
     private void Update()
     {
         // Frame step scaled by timeScale; with timeScale 0.5 a full open takes 2 seconds.
-        var time = Time.deltaTime * timeScale;
+        var step = Time.deltaTime * timeScale;
         switch (state)
         {
             // While idle the pose is held at the last time without advancing.
             case State.Idle:
-                animator.Play(open, 0, this.time);
+                animator.Play(open, 0, time);
                 return;
             case State.Open: 
-                this.time += time;
+                time += step;
                 break;
             case State.Close:
-                this.time -= time;
+                time -= step;
                 break;
         }
 
         // Clamping keeps the time in 0..1 so the finish check below can fire.
-        this.time = Mathf.Clamp01(this.time);
-        animator.Play(open, 0, this.time);
+        time = Mathf.Clamp01(time);
+        animator.Play(open, 0, time);
         
-        var progress = this.time;
+        var progress = time;
         // Reaching either end switches the sound to its finish label, replays particles and
         // returns to Idle.
         if (progress <= 0 || progress >= 1)

@@ -208,8 +208,8 @@ public class GrenadeWeapon : MonoBehaviour
 
         // Sphere cast upward gathers candidates within radius; the fixed hit points come from
         // PhysicsExtension.
-        var raycast = PhysicsExtension.SphereCastAll(transform.position, radius, Vector3.up, upDistance, mask, QueryTriggerInteraction.Ignore);
-        foreach (var item in raycast)
+        var hits = PhysicsExtension.SphereCastAll(transform.position, radius, Vector3.up, upDistance, mask, QueryTriggerInteraction.Ignore);
+        foreach (var item in hits)
         {
             var damageHandler = item.collider.GetComponent<HVRDamageHandlerBase>();
             if (!damageHandler)
@@ -255,8 +255,8 @@ public class GrenadeWeapon : MonoBehaviour
         Color lastColor = Gizmos.color;
         Gizmos.DrawWireSphere(transform.position, radius);
 
-        var raycast = PhysicsExtension.SphereCastAll(transform.position, radius, Vector3.up, upDistance, mask, QueryTriggerInteraction.Ignore);
-        foreach (var item in raycast)
+        var hits = PhysicsExtension.SphereCastAll(transform.position, radius, Vector3.up, upDistance, mask, QueryTriggerInteraction.Ignore);
+        foreach (var item in hits)
         {
             var damageHandler = item.collider.GetComponent<HVRDamageHandlerBase>();
             if (!damageHandler)

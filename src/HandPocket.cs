@@ -12,15 +12,15 @@ public class HandPocket : MonoBehaviour
     private void Update()
     {
         // 1 when the camera and canvas face the same way, falling as they turn apart.
-        var dir = Vector3.Dot(cam.transform.forward, canvas.gameObject.transform.forward);
+        var dot = Vector3.Dot(cam.transform.forward, canvas.gameObject.transform.forward);
 
         var newEnabled = canvas.enabled;
         // Two thresholds give hysteresis: the panel opens above 0.7 and closes below 0.6, so it
         // does not flicker near one value.
-        if (!canvas.enabled && dir > dotEnabler)
+        if (!canvas.enabled && dot > dotEnabler)
         {
             newEnabled = true;
-        } else if (canvas.enabled && dir < dotDisabler)
+        } else if (canvas.enabled && dot < dotDisabler)
         {
             newEnabled = false;
         }

@@ -76,7 +76,7 @@ public class IKAnimation : MonoBehaviour {
 
                     ikTarget.Timing = timing[timeIndex];
 
-                    IEnumerator cor()
+                    IEnumerator MoveTarget()
                     {
                         var t = timeAnimation;
                         var oldPos = ikTarget.FixedPosition;
@@ -104,7 +104,7 @@ public class IKAnimation : MonoBehaviour {
                         ikTarget.IsAnimation = false;
                     }
 
-                    StartCoroutine(cor());
+                    StartCoroutine(MoveTarget());
                 }
 
                 // Feet that need a step are processed one at a time, timeAnimation seconds apart.

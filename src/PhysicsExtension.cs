@@ -9,19 +9,19 @@ public static class PhysicsExtension
     //real sucking fix from https://issuetracker.unity3d.com/issues/physics-dot-spherecastall-returns-incorrect-hit-points
     public static RaycastHit[] SphereCastAll(Vector3 startPos, float radius, Vector3 direction, float distance = Mathf.Infinity, int layerMask = Physics.DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
     {
-        RaycastHit[] _hits = Physics.SphereCastAll(startPos, radius, direction, distance, layerMask, queryTriggerInteraction);
-        for (int i = 0; i < _hits.Length; i++)
+        RaycastHit[] hits = Physics.SphereCastAll(startPos, radius, direction, distance, layerMask, queryTriggerInteraction);
+        for (int i = 0; i < hits.Length; i++)
         {
-            var _hit = _hits[i];
+            var hit = hits[i];
             // Such hits are replaced with the collider's closest point to the start; a real hit
             // exactly at the world origin would be replaced too.
-            if (_hit.point == Vector3.zero)
+            if (hit.point == Vector3.zero)
             {
 
-                _hit.point = _hit.collider.ClosestPoint(startPos);
-                _hits[i] = _hit;
+                hit.point = hit.collider.ClosestPoint(startPos);
+                hits[i] = hit;
             }
         }
-        return _hits;
+        return hits;
     }
 }

@@ -162,7 +162,7 @@ public class ShotgunReload : MonoBehaviour
 
         SetEnableMagazineSlot(false);
         // The reload handle is briefly disabled so the closing grab does not at once reopen it.
-        StartCoroutine(ab());
+        StartCoroutine(DelayReloadGrab());
 
         logicState = StateLogicShotgun.None;
     }
@@ -299,7 +299,7 @@ public class ShotgunReload : MonoBehaviour
         sounds.PlayUnloadMagazine();
     }
 
-    private IEnumerator ab()
+    private IEnumerator DelayReloadGrab()
     {
         reloadGrabbable.enabled = false;
         yield return new WaitForSeconds(delayToActivateGrab);
