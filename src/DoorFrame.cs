@@ -67,10 +67,9 @@ public class DoorFrame : MonoBehaviour
         time = Mathf.Clamp01(time);
         animator.Play(open, 0, time);
         
-        var progress = time;
         // Reaching either end switches the sound to its finish label, replays particles and
         // returns to Idle.
-        if (progress <= 0 || progress >= 1)
+        if (time <= 0 || time >= 1)
         {
             if (state != State.Idle)
             {

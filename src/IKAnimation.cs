@@ -90,8 +90,7 @@ public class IKAnimation : MonoBehaviour {
                             Debug.DrawRay(newPos, Vector3.up, Color.cyan);
                             // Lerp factor is elapsed seconds, so it reaches 1 only when
                             // timeAnimation is 1; Unity clamps larger values.
-                            var c = Vector3.Lerp(oldPos, newPos, timeAnimation - t);
-                            ikTarget.FixedPosition = c;
+                            ikTarget.FixedPosition = Vector3.Lerp(oldPos, newPos, timeAnimation - t);
                             t -= Time.deltaTime;
 
                             yield return null;
